@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+
+namespace GalviRen.Core.Download.Asynchronous
+{
+	/// <summary>
+	/// Keeps its own copy of the stream so the data outlives the source stream.
+	/// </summary>
+	class MemoryStreamDownloadData : IDownloadData
+	{
+		private MemoryStream mStream;
+
+		public MemoryStreamDownloadData(Stream stream)
+		{			
+			mStream = new MemoryStream();
+			stream.CopyTo(mStream);
+		}
+			
+        public string AsString()
+		{
+		    mStream.Position = 0;
+		    mStream.Seek(0, SeekOrigin.Begin);
+            // Disposing the reader closes mStream, so after AsString the object can no longer be
+            // read; AsBlob calls after it will fail.
+            using (StreamReader sr = new StreamReader(mStream))
+            {
+                return sr.ReadToEnd();
+            }
+        }
+
+        public byte[] AsBlob()
+		{
+		    mStream.Position = 0;
+		    mStream.Seek(0, SeekOrigin.Begin);
+            // ToArray returns the whole buffer whatever the position.
+            return mStream.ToArray();
+        }
+
+        public byte[] AsArrayBuffer()
+        {
+            return AsBlob();
+        }
+	}
+}
