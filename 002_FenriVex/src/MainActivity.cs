@@ -380,6 +380,8 @@ namespace FenriVex
             if (item.ItemId == Resource.Id.menu_save)
             {
                 ThorView thorView = (ThorView)FindViewById(Resource.Id.ThorView);
+                // The view releases its GL context after each frame; the thumbnail is read from it.
+                thorView.MakeCurrent();
                 Save();
                 return true;
             }
@@ -480,7 +482,7 @@ namespace FenriVex
 
             // Load the scene in the THOR view
             ThorView view = (ThorView)FindViewById(Resource.Id.ThorView);
-            view.LoadScene(mUrl);
+            RunOnUiThread(() => view.LoadScene(mUrl));
         }
 
         /// <summary>
@@ -747,14 +749,16 @@ namespace FenriVex
         #endregion Scene File Downloader Related Methods
 
         /// <summary>
-        /// Strips the drive3d: scheme from the data passed with an intent
+        /// Strips the scheme, drive3d: or file://, from the data passed with an intent
         /// </summary>
         /// <param name="intentData">The data string of the intent</param>
         /// <returns>A string representation of the URL</returns>
         private string GetURLFromIntentData(string intentData)
         {
-            // Removes the length of "drive3d:" from every data string, whatever its scheme; a file
-            // URI loses its first eight characters the same way.
+            // A drive3d link keeps the address after "drive3d:"; a file URI becomes its absolute
+            // path, so file:///tmp/a.drive3d gives /tmp/a.drive3d.
+            if (intentData.StartsWith(@"file://", StringComparison.OrdinalIgnoreCase))
+                return intentData.Remove(0, @"file://".Length);
             return intentData.Remove(0, @"drive3d:".Length);
         }
 

@@ -28,10 +28,10 @@ namespace FenriVex {
         public partial class Drawable {
             
             // aapt resource value: 0x7f020000
-            public const int Background_Landscape = 2130837504;
+            public const int Background2 = 2130837504;
             
             // aapt resource value: 0x7f020001
-            public const int Background_Portrait = 2130837505;
+            public const int Background3 = 2130837505;
             
             // aapt resource value: 0x7f020002
             public const int Icon = 2130837506;
@@ -59,19 +59,19 @@ namespace FenriVex {
         public partial class Id {
             
             // aapt resource value: 0x7f070000
-            public const int HeaderViewText = 2131165184;
+            public const int header_view_text_view = 2131165184;
             
             // aapt resource value: 0x7f070001
-            public const int HorizontalViewLHSText = 2131165185;
+            public const int horizontal_text_view_left_text_view = 2131165185;
             
             // aapt resource value: 0x7f070002
-            public const int HorizontalViewRHSText = 2131165186;
+            public const int horizontal_text_view_right_text_view = 2131165186;
             
             // aapt resource value: 0x7f070003
-            public const int ImageViewImage = 2131165187;
+            public const int image_text_view_image_view = 2131165187;
             
             // aapt resource value: 0x7f070004
-            public const int ImageViewText = 2131165188;
+            public const int image_text_view_text_view = 2131165188;
             
             // aapt resource value: 0x7f070006
             public const int ThorView = 2131165190;
@@ -89,10 +89,10 @@ namespace FenriVex {
             public const int progressBar1 = 2131165193;
             
             // aapt resource value: 0x7f07000a
-            public const int VerticalViewUpperText = 2131165194;
+            public const int vertical_text_view_upper_text_view = 2131165194;
             
             // aapt resource value: 0x7f07000b
-            public const int VerticalViewLowerText = 2131165195;
+            public const int vertical_text_view_lower_text_view = 2131165195;
             
             // aapt resource value: 0x7f07000c
             public const int menu_save = 2131165196;
@@ -111,13 +111,13 @@ namespace FenriVex {
         public partial class Layout {
             
             // aapt resource value: 0x7f030000
-            public const int HeaderListViewItemLayout = 2130903040;
+            public const int ListHeaderViewItem = 2130903040;
             
             // aapt resource value: 0x7f030001
-            public const int HorizontalTextListViewItemLayout = 2130903041;
+            public const int ModelHorizontalListViewItem = 2130903041;
             
             // aapt resource value: 0x7f030002
-            public const int ImageTextListViewItemLayout = 2130903042;
+            public const int ModelImageListViewItem = 2130903042;
             
             // aapt resource value: 0x7f030003
             public const int Main = 2130903043;
@@ -129,7 +129,7 @@ namespace FenriVex {
             public const int Splash_Portrait = 2130903045;
             
             // aapt resource value: 0x7f030006
-            public const int VerticalTextListViewItemLayout = 2130903046;
+            public const int ModelVerticalListViewItem = 2130903046;
             
             static Layout() {
                 global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -36,7 +36,7 @@ namespace FenriVex
 		/// </summary>
 		public ThorView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
-			mDownloadManager = new DownloadManager(new AsyncPlatformDownloader(maxThreads: 2));
+			mDownloadManager = new DownloadManager(new AsyncPlatformDownloader(maxDownloaders: 2));
 			LoadOnResume = false;
 			Log.Info(APP_NAME, "Creating Thor View");
 		}

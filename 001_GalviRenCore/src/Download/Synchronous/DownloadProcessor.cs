@@ -1,6 +1,6 @@
 using System;
 using GalviRen.Core.Download.Data;
-using GalviRen._PAL.IO;
+using GalviRen._PAL;
 
 namespace GalviRen.Core.Download.Synchronous
 {

@@ -130,12 +130,12 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2.Shaders
 
 		protected int GetUniformLocation(string uniformName)
 		{
-			return GL.GetUniformLocation(mShaderProgram, new StringBuilder(uniformName));
+			return GL.GetUniformLocation(mShaderProgram, uniformName);
 		}
 
 		protected int GetAttribLocation(string attributeName)
 		{
-			return GL.GetAttribLocation(mShaderProgram, new StringBuilder(attributeName));
+			return GL.GetAttribLocation(mShaderProgram, attributeName);
 		}
 
 		public void Clean()
