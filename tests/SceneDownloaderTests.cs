@@ -90,6 +90,7 @@ namespace FenriVex.Tests
                 d.Start();
                 Assert.True(Done.Wait(20000));
                 Thread.Sleep(200);
+                Directory.Delete(Path.GetDirectoryName(url), true);
             }
         }
 
