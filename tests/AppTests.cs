@@ -175,6 +175,16 @@ namespace FenriVex.Tests
         }
 
         [Fact]
+        public void APackageThatFailsToDownloadDrawsNothingAndLeavesSaveOff()
+        {
+            string png = Snapshot("failed");
+            string screen = mHost.Run("view drive3d:" + mServer.Url("Missing.drive3d"), "wait 2000", "menu", "snapshot " + png);
+
+            Assert.Contains("menu: Save (disabled)", screen);
+            Assert.Equal(0, ModelPixels(png));
+        }
+
+        [Fact]
         public void ALocalPackageFileOpens()
         {
             string png = Snapshot("local");
