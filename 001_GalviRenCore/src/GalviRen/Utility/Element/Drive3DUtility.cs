@@ -122,7 +122,7 @@ namespace GalviRen.Utility.Element
 			BaseDirectory = Path.Combine(IO.GetTempPath(), Guid.NewGuid().ToString("N"));
 			IO.CreateDirectory(BaseDirectory);
 
-			using (var zip = new ZipArchive(new MemoryStream(mPackage.ToArray()), ZipArchiveMode.Read))
+			using (var zip = OpenPackage())
 			{
 				var files = zip.Entries.Where(entry => entry.Name.Length > 0).ToList();
 				for (int i = 0; i < files.Count; i++)
@@ -152,6 +152,15 @@ namespace GalviRen.Utility.Element
 		}
 
 		/// <summary>
+		/// Opens the kept copy of the package from its start, leaving the copy open.
+		/// </summary>
+		private ZipArchive OpenPackage()
+		{
+			mPackage.Position = 0;
+			return new ZipArchive(mPackage, ZipArchiveMode.Read, true);
+		}
+
+		/// <summary>
 		/// Stops the download or extraction in progress.
 		/// </summary>
 		public void Cancel()
@@ -175,7 +184,7 @@ namespace GalviRen.Utility.Element
 			try
 			{
 				string folder = Path.Combine(IO.GetPersonalFolderPath(), "DWContent", Path.GetFileNameWithoutExtension(ResourceLocation));
-				using (var zip = new ZipArchive(new MemoryStream(mPackage.ToArray()), ZipArchiveMode.Read))
+				using (var zip = OpenPackage())
 				{
 					zip.ExtractToDirectory(Path.Combine(folder, "Data"));
 				}
