@@ -234,7 +234,8 @@ namespace FenriVex.Tests
         [Fact]
         public void ABinarySceneDrawsItsTextureAndAPartWithoutNormalsInItsColour()
         {
-            // Two quads side by side: a lit one with a green texture, and a blue one with no normals.
+            // Two quads side by side: a lit one with a green texture, and one with no normals nor
+            // appearance of its own, blue from its instance.
             string folder = Path.Combine(mContent, "Crate");
             Directory.CreateDirectory(folder);
             Func<float, float, float[]> quad = (x0, x1) => new[] { x0, -1, 0, x1, -1, 0, x1, 1, 0, x0, -1, 0, x1, 1, 0, x0, 1, 0f };
@@ -248,12 +249,12 @@ namespace FenriVex.Tests
                     new { Name = "Wood", Color = new float[] { 1, 1, 1, 1 }, AmbientIntensity = 1, DiffuseIntensity = 1, TextureName = "wood.png", ScaleFactor = 1 },
                     new { Name = "Blue", Color = new float[] { 0, 0, 1, 1 } },
                 },
-                Instances = new object[] { new { Id = 1, Name = "Face", ComponentType = 1 }, new { Id = 2, Name = "Flat", ComponentType = 1 } },
+                Instances = new object[] { new { Id = 1, Name = "Face", ComponentType = 1 }, new { Id = 2, Name = "Flat", ComponentType = 1, Appearance = "Blue" } },
             }));
             File.WriteAllBytes(Path.Combine(folder, "Face.Part.bin"), BinaryFiles.Part(3, 1, new[] { quad(-1, 0) }, new[] { 0 }, new[] { "Wood" }));
             File.WriteAllBytes(Path.Combine(folder, "Face.Normals.bin"), BinaryFiles.Floats(BinaryFiles.NormalsType, new float[] { 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1 }));
             File.WriteAllBytes(Path.Combine(folder, "Face.TextureCoordinates.bin"), BinaryFiles.Floats(BinaryFiles.TextureCoordinatesType, new float[] { 0, 0, 1, 0, 1, 1, 0, 0, 1, 1, 0, 1 }));
-            File.WriteAllBytes(Path.Combine(folder, "Flat.Part.bin"), BinaryFiles.Part(0, 1, new[] { quad(0, 1) }, new[] { 0 }, new[] { "Blue" }));
+            File.WriteAllBytes(Path.Combine(folder, "Flat.Part.bin"), BinaryFiles.Part(0, 0, new[] { quad(0, 1) }, new[] { 0 }, new string[0]));
             using (var texture = new SKBitmap(4, 4))
             {
                 texture.Erase(SKColors.Lime);

@@ -90,11 +90,12 @@ namespace FenriVex.Tests
         [Fact]
         public void PartGeometryReaderReadsGeometriesAndAppearances()
         {
-            byte[] data = BinaryFiles.Part(1, 2, new[] { new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }, new float[] { 1, 1, 1, 2, 1, 1, 1, 2, 1 } }, new[] { 1, 0 }, new[] { "Red", "Blue" });
+            byte[] data = BinaryFiles.Part(1, 0, new[] { new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }, new float[] { 1, 1, 1, 2, 1, 1, 1, 2, 1 } }, new[] { 1, 0 }, new[] { "Red", "Blue" });
             ComponentData part = new PartGeometryReader(new MemoryStream(data)).Read();
 
             Assert.True(part.HasNormals);
-            Assert.Equal("Blue", part.Appearance);
+            // No appearance of its own (index 0): the instance's applies.
+            Assert.Null(part.Appearance);
             Assert.Equal(2, part.Geometry.Count);
             Assert.Equal("Red", part.Geometry[0].Appearance);
             Assert.Null(part.Geometry[1].Appearance);

@@ -164,16 +164,17 @@ namespace FenriVex.Tests
         }
 
         [Theory]
-        [InlineData("Scene.Scene.js", "scene failed")]
-        [InlineData("Box.Part.js", "model failed")]
-        [InlineData("Box.Normals.js", "normals failed")]
-        public void AMissingFileRaisesItsFailure(string missing, string expected)
+        [InlineData("Box.Part.js", 9, "model failed")]
+        [InlineData("Box.Normals.js", 9, "normals failed")]
+        // Normals too few for the part's vertices.
+        [InlineData("", 3, "normals failed")]
+        public void AMissingOrShortFileRaisesItsFailure(string missing, int normals, string expected)
         {
             var files = new Dictionary<string, object>
             {
                 ["Scene.Scene.js"] = SceneFile(false, new { Id = 1, Name = "Box", ComponentType = 1, Appearance = "Plain" }),
                 ["Box.Part.js"] = new { Name = "Box", HasNormals = true, Geometry = new object[] { new { Triangles = new float[9] } } },
-                ["Box.Normals.js"] = new float[9],
+                ["Box.Normals.js"] = new float[normals],
             };
             files.Remove(missing);
 

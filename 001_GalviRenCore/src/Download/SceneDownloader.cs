@@ -37,7 +37,6 @@ namespace GalviRen.Core.Download
 		private Dictionary<string, ComponentMaterial> mAppearances = new Dictionary<string, ComponentMaterial>();
 		// Each part's instance nodes with the appearance name each instance gives.
 		private Dictionary<string, List<KeyValuePair<Node, string>>> mPartInstances = new Dictionary<string, List<KeyValuePair<Node, string>>>();
-		private Dictionary<string, ComponentData> mParts = new Dictionary<string, ComponentData>();
 		// Each part's geometry nodes: one array a geometry, one node an instance.
 		private Dictionary<string, List<Node>[]> mGeometryNodes = new Dictionary<string, List<Node>[]>();
 		// The geometry nodes of each part that draw a texture.
@@ -303,8 +302,6 @@ namespace GalviRen.Core.Download
 		/// </summary>
 		private void OnPart(string name, ComponentData component)
 		{
-			mParts[name] = component;
-
 			int count = component.Geometry.Count;
 			var geometryNodes = new List<Node>[count];
 			var texturedNodes = new HashSet<Node>();
@@ -340,13 +337,13 @@ namespace GalviRen.Core.Download
 			if (component.HasNormals)
 			{
 				ExpectedNormals++;
-				Download(Extension(name + ".Normals"), data => ReadFloats(data, s => new PartNormalsReader(s).Read()), normals => OnNormals(name, normals), () => NormalsDownloadFailed);
+				Download(Extension(name + ".Normals"), data => CutRanges(component, ReadFloats(data, s => new PartNormalsReader(s).Read()), 3), normals => OnNormals(name, normals), () => NormalsDownloadFailed);
 			}
 
 			if (texturedNodes.Count > 0)
 			{
 				ExpectedTextureCoordinates++;
-				Download(Extension(name + ".TextureCoordinates"), data => ReadFloats(data, s => new PartTextureCoordinatesReader(s).Read()), coordinates => OnTextureCoordinates(name, coordinates), () => TextureCoordinatesDownloadFailed);
+				Download(Extension(name + ".TextureCoordinates"), data => CutRanges(component, ReadFloats(data, s => new PartTextureCoordinatesReader(s).Read()), 2), coordinates => OnTextureCoordinates(name, coordinates), () => TextureCoordinatesDownloadFailed);
 			}
 
 			foreach (string texture in textures)
@@ -383,40 +380,51 @@ namespace GalviRen.Core.Download
 		}
 
 		/// <summary>
-		/// Calls apply with each geometry's nodes and its range of the values, valuesPerVertex
-		/// floats a vertex, geometries in order.
+		/// Cuts each geometry's range of the values, valuesPerVertex floats a vertex, geometries in
+		/// order; runs on the download worker, so values too few for the part fail the read.
 		/// </summary>
-		private void ForEachGeometry(string name, float[] values, int valuesPerVertex, Action<Node, ArraySegment<float>?> apply)
+		private static ArraySegment<float>?[] CutRanges(ComponentData component, float[] values, int valuesPerVertex)
 		{
 			var all = new ArraySegment<float>(values);
-			var geometries = mParts[name].Geometry;
+			var views = new ArraySegment<float>?[component.Geometry.Count];
 			int offset = 0;
 
-			for (int i = 0; i < geometries.Count; i++)
+			for (int i = 0; i < views.Length; i++)
 			{
-				int length = geometries[i].Triangles.Length / 3 * valuesPerVertex;
-				ArraySegment<float>? view = PAL.CreateView(all, offset, length);
+				int length = component.Geometry[i].Triangles.Length / 3 * valuesPerVertex;
+				views[i] = PAL.CreateView(all, offset, length);
 				offset += length;
+			}
 
+			return views;
+		}
+
+		/// <summary>
+		/// Calls apply with each geometry's nodes and its range.
+		/// </summary>
+		private void ForEachGeometry(string name, ArraySegment<float>?[] views, Action<Node, ArraySegment<float>?> apply)
+		{
+			for (int i = 0; i < views.Length; i++)
+			{
 				foreach (Node node in mGeometryNodes[name][i])
 				{
-					apply(node, view);
+					apply(node, views[i]);
 				}
 			}
 		}
 
-		private void OnNormals(string name, float[] normals)
+		private void OnNormals(string name, ArraySegment<float>?[] normals)
 		{
-			ForEachGeometry(name, normals, 3, (node, view) => node.MeshNormals = view);
+			ForEachGeometry(name, normals, (node, view) => node.MeshNormals = view);
 
 			DownloadedNormals++;
 			Raise(NormalsDownloaded);
 		}
 
-		private void OnTextureCoordinates(string name, float[] coordinates)
+		private void OnTextureCoordinates(string name, ArraySegment<float>?[] coordinates)
 		{
 			var textured = mTexturedNodes[name];
-			ForEachGeometry(name, coordinates, 2, (node, view) =>
+			ForEachGeometry(name, coordinates, (node, view) =>
 			{
 				if (textured.Contains(node))
 				{

@@ -308,8 +308,12 @@ namespace GalviRen.Core.Download.Serialization.Binary
             // Create the component.
             var component = new ComponentData();
 
-            // Set the appearance reference.
-            component.Appearance = appearancesTable.Get(data.FallbackAppearanceIndex);
+            // Set the appearance reference; as for geometries, an index of zero or less leaves the
+            // component without its own appearance, so it falls back to the instance's.
+            if (data.FallbackAppearanceIndex > 0)
+            {
+                component.Appearance = appearancesTable.Get(data.FallbackAppearanceIndex);
+            }
 
             // Set the geometry flags.
             component.HasNormals = data.HasNormals;
