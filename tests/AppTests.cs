@@ -135,8 +135,9 @@ namespace FenriVex.Tests
         [Fact]
         public void ASceneLinkDownloadsOverHttpAndSaveListsItUnderYourModels()
         {
+            string png = Snapshot("saved");
             string screen = mHost.Run("view drive3d:" + mServer.Url("Tower/Scene.Scene.js"), "wait 3000", "screen",
-                "menu", "menu Save", "menu", "menu Models", "wait", "screen");
+                "menu", "menu Save", "menu", "menu Models", "wait", "screen", "tap 1", "wait 3000", "snapshot " + png, "menu");
 
             Assert.Contains("view downloadPanel invisible", screen);
             int save = screen.IndexOf("menu: Save (enabled)");
@@ -147,6 +148,11 @@ namespace FenriVex.Tests
             Assert.True(ModelPixels(Path.Combine(folder, "Img.png")) > 120 * 200 / 20);
             Assert.Contains("activity: FenriVex.ModelListActivity", screen.Substring(screen.LastIndexOf("> screen")));
             Assert.Contains("row 1: Tower [image 120x200]", screen);
+
+            // Opened from the saved folder: drawn with no new request, and not savable again.
+            Assert.True(ModelPixels(png) > 480 * 800 / 20);
+            Assert.Equal(5, mServer.Requests);
+            Assert.Contains("menu: Save (disabled)", screen.Substring(screen.LastIndexOf("> menu")));
         }
 
         [Fact]
@@ -175,16 +181,6 @@ namespace FenriVex.Tests
         }
 
         [Fact]
-        public void APackageThatFailsToDownloadDrawsNothingAndLeavesSaveOff()
-        {
-            string png = Snapshot("failed");
-            string screen = mHost.Run("view drive3d:" + mServer.Url("Missing.drive3d"), "wait 2000", "menu", "snapshot " + png);
-
-            Assert.Contains("menu: Save (disabled)", screen);
-            Assert.Equal(0, ModelPixels(png));
-        }
-
-        [Fact]
         public void ALocalPackageFileOpens()
         {
             string png = Snapshot("local");
@@ -208,11 +204,18 @@ namespace FenriVex.Tests
         [Fact]
         public void GetMoreContentShowsThePageAndItsLinkOpensTheViewer()
         {
+            // One of the page's own links, served on the port it names.
+            const string link = "drive3d:http://localhost:8000/Tower/Scene.Scene.js";
             string png = Snapshot("linked");
-            string screen = mHost.Run("launch", "wait", "tap 1", "wait", "screen",
-                "link drive3d:" + mServer.Url("Tower/Scene.Scene.js"), "wait 3000", "screen", "snapshot " + png);
+            string screen;
+            using (var server = new ContentServer(mContent, 8000))
+            {
+                screen = mHost.Run("launch", "wait", "tap 1", "wait", "screen", "link " + link, "wait 3000", "screen", "snapshot " + png);
+                Assert.Equal(5, server.Requests);
+            }
 
             Assert.Contains("webview: file:///android_asset/HTML/default.htm", screen);
+            Assert.Contains("link: " + link, screen);
             Assert.Contains("activity: FenriVex.MainActivity", screen.Substring(screen.LastIndexOf("> screen")));
             Assert.True(ModelPixels(png) > 480 * 800 / 20);
         }

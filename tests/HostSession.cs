@@ -70,10 +70,10 @@ namespace FenriVex.Tests
         private readonly string mFolder;
         private int mRequests;
 
-        public ContentServer(string folder)
+        public ContentServer(string folder, int port = 0)
         {
             mFolder = folder;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
+            var probe = new TcpListener(IPAddress.Loopback, port);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();

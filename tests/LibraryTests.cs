@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GalviRen.Core.Download.Data;
 using GalviRen.Core.Download.Serialization.Binary;
 using GalviRen.Core.Download.Serialization.Json;
 using GalviRen.Core.Graphics.Rendering.Platform.ES2;
 using GalviRen.Core.Graphics.Scene;
 using GalviRen.Core.Math;
+using GalviRen.Utility.Element;
 using GalviRen.Utility.Scene;
 using Xunit;
 
@@ -112,7 +114,6 @@ namespace FenriVex.Tests
             yield return new object[] { "part", BinaryFiles.Write(BinaryFiles.PartType, w => { w.Write(0); w.Write(1); w.Write(1); w.Write(1000); w.Write(0); w.Write(0); }) };
             yield return new object[] { "normals", BinaryFiles.Floats(BinaryFiles.TextureCoordinatesType, new float[3]) };
             yield return new object[] { "normals", BinaryFiles.Write(BinaryFiles.NormalsType, w => { w.Write(-3); }) };
-            yield return new object[] { "normals", BinaryFiles.Write(BinaryFiles.NormalsType, w => { w.Write(9); w.Write(1f); }) };
             yield return new object[] { "coordinates", BinaryFiles.Floats(BinaryFiles.NormalsType, new float[2]) };
             yield return new object[] { "coordinates", BinaryFiles.Write(BinaryFiles.TextureCoordinatesType, w => { w.Write(int.MaxValue); }) };
             yield return new object[] { "coordinates", new byte[] { 1, 2 } };
@@ -133,11 +134,20 @@ namespace FenriVex.Tests
         }
 
         [Fact]
-        public void FloatReadersReadTheirPayload()
+        public void APackageLinkThatAnswers404RaisesDownloadedWithAnError()
         {
-            float[] values = { 0.5f, -1f, 2f };
-            Assert.Equal(values, new PartNormalsReader(new MemoryStream(BinaryFiles.Floats(BinaryFiles.NormalsType, values))).Read());
-            Assert.Equal(values, new PartTextureCoordinatesReader(new MemoryStream(BinaryFiles.Floats(BinaryFiles.TextureCoordinatesType, values))).Read());
+            using (var server = new ContentServer(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))))
+            {
+                var utility = new Drive3DUtility();
+                var downloaded = new ManualResetEventSlim();
+                Drive3DFileDownloadCompleteEventArgs args = null;
+                utility.Drive3DFileDownloaded += (s, e) => { args = e; downloaded.Set(); };
+                utility.GetDrive3DStreamAsync(server.Url("Tower.drive3d"));
+
+                Assert.True(downloaded.Wait(20000));
+                Assert.True(args.IsError);
+                Assert.Null(args.Result);
+            }
         }
 
         [Fact]

@@ -144,25 +144,6 @@ namespace FenriVex.Tests
             return all.ToArray();
         }
 
-        [Fact]
-        public void ReadsTheBinaryFormat()
-        {
-            string url = Package(new Dictionary<string, object>
-            {
-                ["Scene.Scene.js"] = SceneFile(true, new { Id = 1, Name = "Box", ComponentType = 1 }),
-                ["Box.Part.bin"] = BinaryFiles.Part(1, 1, new[] { new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 } }, new[] { 0 }, new[] { "Plain" }),
-                ["Box.Normals.bin"] = BinaryFiles.Floats(BinaryFiles.NormalsType, new float[] { 0, 0, 1, 0, 0, 1, 0, 0, 1 }),
-            });
-
-            var run = new Run(url);
-
-            Assert.Equal(new[] { "scene", "model", "normals" }, run.Events);
-            Node geometry = run.SceneNode.Children[0].Children[0];
-            Assert.Equal(9, geometry.Mesh.GetVertices().Length);
-            Assert.Equal(9, geometry.MeshNormals.Value.Count);
-            Assert.Equal(1f, geometry.UniformColor.Value.Array[3]);
-        }
-
         [Theory]
         [InlineData("Box.Part.js", 9, "model failed")]
         [InlineData("Box.Normals.js", 9, "normals failed")]

@@ -128,6 +128,8 @@ namespace AndroidHost
                         Android.Webkit.WebView web = Find<Android.Webkit.WebView>(top.mContent);
                         if (web == null)
                             return "error: no web view";
+                        if (!web.Links().Contains(argument))
+                            return "error: no such link on the page";
                         web.ClickLink(argument);
                         return null;
                     });

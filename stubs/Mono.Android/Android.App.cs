@@ -75,7 +75,6 @@ namespace Android.App
         internal bool mOptionsMenuOpen;
         internal Menu mContextMenu;
         internal AlertDialog mDialog;
-        internal Result mResult;
         Java.Lang.Object mRetained;
         Context mBase;
 
@@ -98,9 +97,7 @@ namespace Android.App
                 mLevel++;
                 if (mLevel == Created)
                     OnCreate(null);
-                else if (mLevel == Started)
-                    OnStart();
-                else
+                else if (mLevel == Resumed)
                     OnResume();
             }
             while (mLevel > level)
@@ -111,9 +108,7 @@ namespace Android.App
                     mContextMenu = null;
                     OnPause();
                 }
-                else if (mLevel == Started)
-                    OnStop();
-                else
+                else if (mLevel == Created)
                     OnDestroy();
                 mLevel--;
             }
@@ -190,7 +185,6 @@ namespace Android.App
 
         public void SetResult(Result resultCode)
         {
-            mResult = resultCode;
         }
 
         /// <summary>
@@ -206,19 +200,11 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnStart()
-        {
-        }
-
         protected virtual void OnResume()
         {
         }
 
         protected virtual void OnPause()
-        {
-        }
-
-        protected virtual void OnStop()
         {
         }
 
@@ -364,7 +350,7 @@ namespace Android.App
         internal Menu LongPressRow(int position)
         {
             ListView list = ListView;
-            var info = new AdapterView.AdapterContextMenuInfo(list.mChildren[position], position, list.Adapter.GetItemId(position));
+            var info = new AdapterView.AdapterContextMenuInfo(position);
             return ShowContextMenu(list, info);
         }
     }
@@ -378,13 +364,13 @@ namespace Android.App
         internal Activity mOwner;
 
         /// <summary>
-        /// The positive button: the dialog is dismissed and the handler called with BUTTON_POSITIVE.
+        /// The positive button: the dialog is dismissed and the handler called.
         /// </summary>
         internal void ClickPositive()
         {
             mOwner.mDialog = null;
             if (mPositiveHandler != null)
-                mPositiveHandler(this, new DialogClickEventArgs(-1));
+                mPositiveHandler(this, new DialogClickEventArgs());
         }
 
         public class Builder : Java.Lang.Object

@@ -136,16 +136,12 @@ namespace Android.Widget
 
         public class AdapterContextMenuInfo : Java.Lang.Object, IContextMenuContextMenuInfo
         {
-            public AdapterContextMenuInfo(View targetView, int position, long id)
+            public AdapterContextMenuInfo(int position)
             {
-                TargetView = targetView;
                 Position = position;
-                Id = id;
             }
 
-            public View TargetView;
             public int Position;
-            public long Id;
         }
     }
 
