@@ -103,7 +103,20 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2.Shaders
 				"}";
 
 			InitializeWithSources(kVertexSource, kFragmentSource);
+			InitializeLocations();
+		}
 
+		/// <summary>
+		/// Builds the shader from other sources that take the same normal and lighting inputs.
+		/// </summary>
+		protected PhongShader(string vertexSource, string fragmentSource)
+		{
+			InitializeWithSources(vertexSource, fragmentSource);
+			InitializeLocations();
+		}
+
+		void InitializeLocations()
+		{
 			mVertexNormalAttribute = GetAttribLocation("vertexNormal");
 			GL.EnableVertexAttribArray(mVertexNormalAttribute);
 
