@@ -144,6 +144,16 @@ namespace FenriVex.Tests
             return all.ToArray();
         }
 
+        [Fact]
+        public void DownloadedDataReadsAgainAsTextOrBytes()
+        {
+            var data = new MemoryStreamDownloadData(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("[1, 2]")));
+
+            Assert.Equal("[1, 2]", data.AsString());
+            Assert.Equal("[1, 2]", data.AsString());
+            Assert.Equal(6, data.AsBlob().Length);
+        }
+
         [Theory]
         [InlineData("Box.Part.js", 9, "model failed")]
         [InlineData("Box.Normals.js", 9, "normals failed")]

@@ -115,8 +115,8 @@ namespace GalviRen.Core.Download.Asynchronous
 							//Combine it to make a system file name
 							string urlFilename = Path.Combine(fileStorageDirectory, urlPath);
 
-							//Open the file we want to write to						
-							using (FileStream fs = new FileStream(urlFilename, FileMode.CreateNew, FileAccess.Write, FileShare.Write))
+							//Open the file we want to write to, replacing one of the same name
+							using (FileStream fs = new FileStream(urlFilename, FileMode.Create, FileAccess.Write, FileShare.Write))
 							{
 								//Copy stream to file
 								byte[] buffer = new byte[1024];
@@ -302,13 +302,23 @@ namespace GalviRen.Core.Download.Asynchronous
 
 		public void Cancel()
 		{
+			//Cancel and dispose of the download in progress; its completion is detached, so a
+			//dropped download neither completes its request nor starts the next
+			if (mDownloadClient != null)
+			{
+				mDownloadClient.OpenReadCompleted -= OnOpenReadComplete;
+				mDownloadClient.CancelAsync();
+				mDownloadClient.Dispose();
+				mDownloadClient = null;
+			}
 		}
 		#endregion
 		#region IDisposable
 
 		public void Dispose()
 		{
-			//Dispose of the wait signal
+			//Release a task still waiting, then dispose of the wait signal
+			mWait.Set();
 			mWait.Dispose();
 			// Cleared so a late handler sees null and skips Set instead of touching a disposed
 			// event.

@@ -20,9 +20,8 @@ namespace GalviRen.Core.Download.Asynchronous
 		{
 		    mStream.Position = 0;
 		    mStream.Seek(0, SeekOrigin.Begin);
-            // Disposing the reader closes mStream, so after AsString the object can no longer be
-            // read; AsBlob calls after it will fail.
-            using (StreamReader sr = new StreamReader(mStream))
+            // The reader leaves mStream open, so the data can be read again.
+            using (StreamReader sr = new StreamReader(mStream, System.Text.Encoding.UTF8, true, 1024, true))
             {
                 return sr.ReadToEnd();
             }

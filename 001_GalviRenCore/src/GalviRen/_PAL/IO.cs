@@ -57,8 +57,8 @@ namespace GalviRen._PAL
 
 		public static void MoveFile(string source, string destination)
 		{
-			// Copies instead of moving, so the source stays and an existing destination throws.
-			File.Copy(source, destination);
+			// An existing destination is replaced.
+			File.Move(source, destination, true);
 		}
 
 		public static bool FileExists(string source)

@@ -34,7 +34,7 @@ namespace GalviRen.Core.Graphics.Rendering
         /// <summary>
         /// Represents the time that the item had stopped.
         /// </summary>
-        private int mStopped = -1;
+        private int? mStopped;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Animation"/> class.
@@ -66,9 +66,8 @@ namespace GalviRen.Core.Graphics.Rendering
         {
             if (!IsStarted())
             {
-                // mStopped below zero means this is the first start, so the frame time counts from
-                // now.
-                if (mStopped < 0)
+                // mStopped is null on the first start, so the frame time counts from now.
+                if (mStopped == null)
                 {
                     // Start the tracking.
                     mDelta = PAL.GetTime();
@@ -76,7 +75,7 @@ namespace GalviRen.Core.Graphics.Rendering
                 else
                 {
                     // Take into account the "skipped" time.
-                    mDelta = PAL.GetTime() - (mStopped - mDelta);
+                    mDelta = PAL.GetTime() - (mStopped.Value - mDelta);
                 }
 
                 mIsStarted = true;

@@ -81,11 +81,12 @@ namespace GalviRen.Core.Graphics.Rendering
         /// </param>
         protected void RunAnimations(int time)
         {
-            // An index loop is used, so a frame handler that starts or stops animations does not
-            // break an enumerator; a removal during the loop can skip an entry for that frame.
-            for (var i = 0; i < mStartedAnimations.Count; i++)
+            // A copy is run, so a frame handler that starts or stops animations skips none; one
+            // stopped during the loop does not run.
+            foreach (var animation in mStartedAnimations.ToArray())
             {
-                mStartedAnimations[i].RunFrame(time);
+                if (animation.IsStarted())
+                    animation.RunFrame(time);
             }
         }
 

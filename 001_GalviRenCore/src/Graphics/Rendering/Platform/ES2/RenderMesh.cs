@@ -99,7 +99,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 			}
 
 			VertexColorBuffer =
-				CreateBuffer(VertexColors.Value.Array, All.ArrayBuffer);
+				CreateBuffer(VertexColors.Value.ToArray(), All.ArrayBuffer);
 		}
 
 		private int? CreateBuffer(float[] data, All bufferType)

@@ -144,6 +144,10 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 			{
 				return 1;
 			}
+			else if (!mIsTransparent && other.mIsTransparent)
+			{
+				return -1;
+			}
 			else
 			{
 				return mShader.CompareForSort(other.mShader);
@@ -159,7 +163,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 				return transparencyComparison;
 			}
 
-			return GetMeshHashCode() - other.GetMeshHashCode();
+			return GetMeshHashCode().CompareTo(other.GetMeshHashCode());
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 			bool hasTexture = texture != null && textureCoordinates != null;
 
 			bool transparentAppearance = appearance.UniformColor.HasValue &&
-				!(appearance.UniformColor.Value.Array[3] == 1f);
+				!(appearance.UniformColor.Value[3] == 1f);
 
 			ShaderBase shader;
 

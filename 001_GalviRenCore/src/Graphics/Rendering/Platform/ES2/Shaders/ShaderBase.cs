@@ -87,6 +87,9 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2.Shaders
 			GL.AttachShader(shaderProgram, fragmentShader);
 			GL.AttachShader(shaderProgram, vertexShader);
 			GL.LinkProgram(shaderProgram);
+			// The shaders go with the program once it is deleted.
+			GL.DeleteShader(vertexShader);
+			GL.DeleteShader(fragmentShader);
 
 			int linkStatus = 0;
 			GL.GetProgram(shaderProgram, All.LinkStatus, out linkStatus);
@@ -124,6 +127,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2.Shaders
 			if (compileStatus != 1)
 			{
 				string info = GL.GetShaderInfoLog(shader);
+				GL.DeleteShader(shader);
 				throw Exceptions.ShaderCompileFailed(info);
 			}
 		}

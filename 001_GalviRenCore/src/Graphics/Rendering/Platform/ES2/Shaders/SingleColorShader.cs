@@ -50,7 +50,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2.Shaders
 		{
 			base.ApplyMesh(mvMatrix, meshRef);
 
-			float[] color = meshRef.RenderAppearance.UniformColor.Value.Array;
+			float[] color = meshRef.RenderAppearance.UniformColor.HasValue ? meshRef.RenderAppearance.UniformColor.Value.ToArray() : null;
 			if (color != null && color.Length == 4)
 			{
 				GL.Uniform4(mColorUniform, color[0], color[1], color[2], color[3]);
