@@ -95,11 +95,16 @@ namespace FenriVex.Tests
         public void LaunchShowsYourModelsThenTheSamples()
         {
             UserModel("Mine");
+            // A model folder without its image is listed without one.
+            File.Delete(Path.Combine(UserModel("Partial"), "Img.png"));
 
-            string screen = mHost.Run("launch", "wait", "screen");
+            string screen = mHost.Run("launch", "wait", "screen").Replace("\r", "");
 
             Assert.Contains("activity: FenriVex.ModelListActivity", screen);
-            Assert.Contains("row 0: Your Models\nrow 1: Mine [image 64x64]\nrow 2: Get more content...\nrow 3: Sample models\nrow 4: Tower [image 64x64]", screen.Replace("\r", ""));
+            Assert.Matches(@"row [12]: Mine \[image 64x64\]\n", screen);
+            Assert.Matches(@"row [12]: Partial\n", screen);
+            Assert.Contains("row 0: Your Models\n", screen);
+            Assert.Contains("row 3: Get more content...\nrow 4: Sample models\nrow 5: Tower [image 64x64]", screen);
         }
 
         [Fact]
@@ -235,13 +240,42 @@ namespace FenriVex.Tests
         }
 
         [Fact]
+        public void TurningTheDeviceBeforeADownloadFailsShowsTheDialogOnTheNewScreen()
+        {
+            // The second part is missing, and answered late so that the turn comes first.
+            CopyFolder(Path.Combine(mContent, "Tower"), Path.Combine(mContent, "Broken"));
+            File.Delete(Path.Combine(mContent, "Broken", "Roof.Part.js"));
+            mServer.Slow = "Roof.Part.js";
+
+            string screen = mHost.Run("view drive3d:" + mServer.Url("Broken/Scene.Scene.js"), "wait 700", "rotate", "wait 3000", "screen");
+
+            Assert.DoesNotContain("crash:", screen);
+            Assert.Contains("dialog: QuadeFen 3D: The model failed to download, please try again. [OK]", screen);
+        }
+
+        [Fact]
+        public void ALinkOpenedWhileAnotherDownloadsIsTheOneThatLoads()
+        {
+            // The first scene's roof is still on its way when the second link opens: that download
+            // is dropped, and the second link's scene loads alone.
+            mServer.Slow = "Roof.Part.js";
+            string tower = "view drive3d:" + mServer.Url("Tower/Scene.Scene.js");
+            string again = mHost.Run(tower, "wait 1200", tower, "wait 8000", "screen", "menu");
+
+            Assert.DoesNotContain("dialog:", again);
+            Assert.Contains("view downloadPanel invisible", again);
+            Assert.Contains("menu: Save (enabled)", again);
+        }
+
+        [Fact]
         public void ABinarySceneDrawsItsTextureAndAPartWithoutNormalsInItsColour()
         {
-            // Two quads side by side: a lit one with a green texture, and one with no normals nor
-            // appearance of its own, blue from its instance.
+            // Four quads: above, a lit one with a green texture, and one with no normals nor
+            // appearance of its own, blue from its instance; below, with no appearance anywhere,
+            // a lit one (black: no intensities) and one without normals (white).
             string folder = Path.Combine(mContent, "Crate");
             Directory.CreateDirectory(folder);
-            Func<float, float, float[]> quad = (x0, x1) => new[] { x0, -1, 0, x1, -1, 0, x1, 1, 0, x0, -1, 0, x1, 1, 0, x0, 1, 0f };
+            Func<float, float, float[]> quad = (x, y) => new[] { x, y, 0, x + 1, y, 0, x + 1, y + 1, 0, x, y, 0, x + 1, y + 1, 0, x, y + 1, 0f };
             File.WriteAllText(Path.Combine(folder, "Scene.Scene.js"), Newtonsoft.Json.JsonConvert.SerializeObject(new
             {
                 Binary = true,
@@ -252,12 +286,16 @@ namespace FenriVex.Tests
                     new { Name = "Wood", Color = new float[] { 1, 1, 1, 1 }, AmbientIntensity = 1, DiffuseIntensity = 1, TextureName = "wood.png", ScaleFactor = 1 },
                     new { Name = "Blue", Color = new float[] { 0, 0, 1, 1 } },
                 },
-                Instances = new object[] { new { Id = 1, Name = "Face", ComponentType = 1 }, new { Id = 2, Name = "Flat", ComponentType = 1, Appearance = "Blue" } },
+                Instances = new object[] { new { Id = 1, Name = "Face", ComponentType = 1 }, new { Id = 2, Name = "Flat", ComponentType = 1, Appearance = "Blue" }, new { Id = 3, Name = "Dark", ComponentType = 1 }, new { Id = 4, Name = "Bare", ComponentType = 1 } },
             }));
             File.WriteAllBytes(Path.Combine(folder, "Face.Part.bin"), BinaryFiles.Part(3, 1, new[] { quad(-1, 0) }, new[] { 0 }, new[] { "Wood" }));
-            File.WriteAllBytes(Path.Combine(folder, "Face.Normals.bin"), BinaryFiles.Floats(BinaryFiles.NormalsType, new float[] { 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1 }));
+            byte[] normals = BinaryFiles.Floats(BinaryFiles.NormalsType, new float[] { 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1, 0, 0, 1 });
+            File.WriteAllBytes(Path.Combine(folder, "Face.Normals.bin"), normals);
+            File.WriteAllBytes(Path.Combine(folder, "Dark.Part.bin"), BinaryFiles.Part(1, 0, new[] { quad(-1, -1) }, new[] { 0 }, new string[0]));
+            File.WriteAllBytes(Path.Combine(folder, "Dark.Normals.bin"), normals);
+            File.WriteAllBytes(Path.Combine(folder, "Bare.Part.bin"), BinaryFiles.Part(0, 0, new[] { quad(0, -1) }, new[] { 0 }, new string[0]));
             File.WriteAllBytes(Path.Combine(folder, "Face.TextureCoordinates.bin"), BinaryFiles.Floats(BinaryFiles.TextureCoordinatesType, new float[] { 0, 0, 1, 0, 1, 1, 0, 0, 1, 1, 0, 1 }));
-            File.WriteAllBytes(Path.Combine(folder, "Flat.Part.bin"), BinaryFiles.Part(0, 0, new[] { quad(0, 1) }, new[] { 0 }, new string[0]));
+            File.WriteAllBytes(Path.Combine(folder, "Flat.Part.bin"), BinaryFiles.Part(0, 0, new[] { quad(0, 0) }, new[] { 0 }, new string[0]));
             using (var texture = new SKBitmap(4, 4))
             {
                 texture.Erase(SKColors.Lime);
@@ -265,11 +303,14 @@ namespace FenriVex.Tests
             }
 
             string png = Snapshot("crate");
-            mHost.Run("view drive3d:" + mServer.Url("Crate/Scene.Scene.js"), "wait 3000", "snapshot " + png);
+            string screen = mHost.Run("view drive3d:" + mServer.Url("Crate/Scene.Scene.js"), "wait 3000", "snapshot " + png);
 
-            SKColor face = Pixel(png, 170, 400), flat = Pixel(png, 310, 400);
+            Assert.DoesNotContain("crash:", screen);
+            SKColor face = Pixel(png, 170, 330), flat = Pixel(png, 310, 330);
             Assert.True(face.Green > 100 && face.Red < 40 && face.Blue < 40, "textured: " + face);
             Assert.Equal(new SKColor(0, 0, 255), flat);
+            Assert.Equal(new SKColor(0, 0, 0), Pixel(png, 170, 470));
+            Assert.Equal(SKColors.White, Pixel(png, 310, 470));
         }
     }
 }

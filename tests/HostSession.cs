@@ -86,6 +86,11 @@ namespace FenriVex.Tests
 
         public int Requests { get { return mRequests; } }
 
+        /// <summary>
+        /// Requests for paths that end with it are answered two seconds late.
+        /// </summary>
+        public string Slow;
+
         public string Url(string path) { return "http://localhost:" + Port + "/" + path; }
 
         private void Serve()
@@ -96,6 +101,7 @@ namespace FenriVex.Tests
                 try { context = mListener.GetContext(); } catch (Exception) { return; }
                 Interlocked.Increment(ref mRequests);
                 string path = Path.Combine(mFolder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/')));
+                if (Slow != null && path.EndsWith(Slow)) Thread.Sleep(2000);
                 if (File.Exists(path))
                 {
                     byte[] bytes = File.ReadAllBytes(path);

@@ -62,6 +62,10 @@ namespace FenriVex
             if (mDrive3DConverter != null)
                 mDrive3DConverter.Cancel();
 
+            // Detach the previous downloader, whose late events would run against this one
+            if (mDownloader != null)
+                RemoveDownloadEvents();
+
             // Start the SceneLoad
             mDownloader = download;         // Cache the downloader
             // A new load makes any previous scene's save state meaningless, so save stays off
@@ -115,8 +119,10 @@ namespace FenriVex
             // Update the Options menu
             this.RunOnUiThread(() => this.InvalidateOptionsMenu());
 
-            // Remove any events from the converter, don't want to keep a history of downloads
+            // Remove any events from the converter and the previous scene downloader, don't want to keep a history of downloads
             RemoveDrive3DDownloaderEvents();
+            if (mDownloader != null)
+                RemoveDownloadEvents();
 
             // Add the events to the converter, downloading and conversion progress
             SetDrive3DDownloaderEvents(mDrive3DConverter);
@@ -282,6 +288,18 @@ namespace FenriVex
             base.OnPause();
         }
 
+        /// <summary>
+        /// Detaches this activity from a downloader that outlives it, such as one kept for the
+        /// next instance after a configuration change, which attaches its own handlers.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            if (mDownloader != null)
+                RemoveDownloadEvents();
+
+            base.OnDestroy();
+        }
+
         protected override void OnResume()
         {
             // Resume the OpenGLView
@@ -363,8 +381,8 @@ namespace FenriVex
             // The save state is refreshed here because it changes after the menu is first created.
             save.SetEnabled(mIsSaveEnabled && mIsSavable);
 
-            // Call the default inflation process
-            return base.OnCreateOptionsMenu(menu);
+            // Call the default preparation process
+            return base.OnPrepareOptionsMenu(menu);
         }
 
         /// <summary>

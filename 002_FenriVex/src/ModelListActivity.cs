@@ -65,6 +65,9 @@ namespace FenriVex
 
             groups.Add(new ListViewGroup("Sample models", scriptedItemList));
 
+            // The previous list's adapter releases its images.
+            if (ListAdapter != null)
+                ListAdapter.Dispose();
             ListAdapter = new ModelListAdapter(this.ApplicationContext, groups.ToArray());
 
             RegisterForContextMenu(ListView);

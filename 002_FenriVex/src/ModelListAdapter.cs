@@ -172,13 +172,14 @@ namespace FenriVex
         }
 
         /// <summary>
-        /// Paths under the documents folder are user files; everything else is read from assets.
+        /// Paths under the documents folder are user files, null when the model has no image;
+        /// everything else is read from assets.
         /// </summary>
         private Stream GetImgStream(string path)
         {
             if (path.StartsWith(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments)))
             {
-                return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+                return File.Exists(path) ? new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read) : null;
             }
             else
             {
@@ -277,6 +278,11 @@ namespace FenriVex
         
         protected override void Dispose(bool disposing)
         {
+            foreach (Bitmap bitmap in mImageCache.Values)
+            {
+                if (bitmap != null)
+                    bitmap.Dispose();
+            }
             base.Dispose(disposing);
         }
     }

@@ -408,6 +408,10 @@ namespace Android.App
 
             public AlertDialog Show()
             {
+                // As on Android, a dialog needs its activity's window, which a destroyed one no
+                // longer has.
+                if (mDialog.mOwner.mLevel == Activity.Destroyed)
+                    throw new InvalidOperationException("Unable to add window: is your activity running?");
                 mDialog.mOwner.mDialog = mDialog;
                 return mDialog;
             }

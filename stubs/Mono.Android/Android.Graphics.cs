@@ -116,11 +116,11 @@ namespace Android.Graphics
         }
 
         /// <summary>
-        /// Null when the data is not an image, as on Android.
+        /// Null when there is no stream or the data is not an image, as on Android.
         /// </summary>
         public static Bitmap DecodeStream(Stream stream)
         {
-            SKBitmap bitmap = SKBitmap.Decode(stream);
+            SKBitmap bitmap = stream != null ? SKBitmap.Decode(stream) : null;
             return bitmap != null ? new Bitmap(bitmap) : null;
         }
 
