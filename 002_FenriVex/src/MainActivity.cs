@@ -63,8 +63,7 @@ namespace FenriVex
                 mDrive3DConverter.Cancel();
 
             // Detach the previous downloader, whose late events would run against this one
-            if (mDownloader != null)
-                RemoveDownloadEvents();
+            RemoveDownloadEvents();
 
             // Start the SceneLoad
             mDownloader = download;         // Cache the downloader
@@ -121,8 +120,7 @@ namespace FenriVex
 
             // Remove any events from the converter and the previous scene downloader, don't want to keep a history of downloads
             RemoveDrive3DDownloaderEvents();
-            if (mDownloader != null)
-                RemoveDownloadEvents();
+            RemoveDownloadEvents();
 
             // Add the events to the converter, downloading and conversion progress
             SetDrive3DDownloaderEvents(mDrive3DConverter);
@@ -294,8 +292,7 @@ namespace FenriVex
         /// </summary>
         protected override void OnDestroy()
         {
-            if (mDownloader != null)
-                RemoveDownloadEvents();
+            RemoveDownloadEvents();
 
             base.OnDestroy();
         }
@@ -592,6 +589,10 @@ namespace FenriVex
         /// </summary>
         private void RemoveDownloadEvents()
         {
+            // Nothing to detach before the first scene load
+            if (mDownloader == null)
+                return;
+
             // No longer need success handlers
             mDownloader.SceneDownloaded -= OnSceneDownload;
             // Each removal must mirror an addition in SetDownloadEvents, or a retained downloader

@@ -259,13 +259,7 @@ namespace GalviRen.Core.Download.Asynchronous
 			Task.Factory.StartNew(() =>
 			{
 				//Clear any previous download which may have gone awry
-				if (mDownloadClient != null)
-				{
-					mDownloadClient.OpenReadCompleted -= OnOpenReadComplete;
-					mDownloadClient.CancelAsync();
-					mDownloadClient.Dispose();
-					mDownloadClient = null;
-				}
+				Cancel();
 
 				//Create new WebClient
 				mDownloadClient = new WebClient();
