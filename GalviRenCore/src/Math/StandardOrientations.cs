@@ -44,7 +44,6 @@ namespace GalviRen.Core.Math
 			// Only the current rotation is set here; the next rotation keeps its default enum
 			// value.
 			mCurrentRotation = ViewRotation.NONE;
-			mCurrentRotation = ViewRotation.NONE;
 		}
 
 		/// <summary>

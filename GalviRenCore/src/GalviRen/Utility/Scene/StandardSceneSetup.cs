@@ -176,19 +176,17 @@ namespace GalviRen.Utility.Scene
 		/// </summary>
 		private void InitializeCameraNode()
 		{
-			var nodes = mScene;
-
 			// The camera node has no transform of its own, so it passes on whatever it inherits.
-			mCamera = nodes.Nodes.Create();
+			mCamera = mScene.Nodes.Create();
 
-			mRotation = nodes.Nodes.Create();
+			mRotation = mScene.Nodes.Create();
 			mRotation.Set(NODE_NAME_VIEW_TRANSFORM, Transform.Identity());
 
-			mScale = nodes.Nodes.Create();
+			mScale = mScene.Nodes.Create();
 			mScale.Set(NODE_NAME_VIEW_TRANSFORM, Transform.Scale(null, 1));
 
 
-			mTranslation = nodes.Nodes.Create();
+			mTranslation = mScene.Nodes.Create();
 			// Moves the view back 1.2 along z so the content sits in front of the camera.
 			mTranslation.Set(NODE_NAME_VIEW_TRANSFORM, Transform.Translate(null, 0, 0, -1.2f));
 
@@ -218,7 +216,7 @@ namespace GalviRen.Utility.Scene
 				t = this.TranslationTransform.GetValues(),
 			};
 			
-			return GalviRen.Core.Download.Serialization.Json.Json.ToString(context);
+			return Json.ToString(context);
 		}
 
 		/// <summary>
@@ -227,7 +225,7 @@ namespace GalviRen.Utility.Scene
 		/// <param name="viewState">State of the view.</param>
 		public void RestoreViewState(string viewState)
 		{
-			var standardSceneSetupData = GalviRen.Core.Download.Serialization.Json.Json.ParseViewState(viewState);
+			var standardSceneSetupData = Json.ParseViewState(viewState);
 
 			// Scale goes through the property so the scale node's matrix is rebuilt too.
 			Scale = standardSceneSetupData.s;

@@ -36,7 +36,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
             mRenderManager = renderManager;
             mAnimationTimer = timer;
             // The timer drives both drawing and animation through this single handler.
-            mAnimationTimer.RenderFrame += new Action<int>(mAnimationTimer_RenderFrame);
+            mAnimationTimer.RenderFrame += mAnimationTimer_RenderFrame;
         }
         
         /// <summary>

@@ -114,9 +114,8 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 
             // The activator is used by all render states to activate and
             // deactivate render information.
-            var activator = new RenderStateActivator();
-            mActivator = activator;
-            mRenderStateManager = new RenderStateManager(activator);
+            mActivator = new RenderStateActivator();
+            mRenderStateManager = new RenderStateManager(mActivator);
         }
 
         /// <summary>
@@ -124,14 +123,11 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
         /// </summary>
         public void RenderFrame()
         {
-            // Grab a local
-            IViewportManager vm = mViewportManager;
-
             // Grab the nearness, and farness.  The distance unit is meters.
             float n = 0.1f;
             // The far plane is 1000 times the near plane, which is 100 meters.
             float f = n * 1000;
-            float a = vm.ViewportRatio;
+            float a = mViewportManager.ViewportRatio;
 
             // Update the projection matrix.
             Matrix4.CreatePerspectiveFieldOfView(FOV, a, n, f, out mProjectionMatrix);
@@ -331,14 +327,14 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
             // render info for them.  Caching is done on the mesh so that
             // any node that happens to have the same triangles is also shared.
             // Vertices are shared across various other mesh elements.
-            string l = mesh.Key;
+            string key = mesh.Key;
             // Meshes are shared by key, so nodes with the same mesh key reuse one GPU buffer.
-            var ri = (RenderMesh)mResources[l];
+            var ri = (RenderMesh)mResources[key];
 
             if (ri == null)
             {
                 ri = new RenderMesh(mesh, state.VertexColors, true);
-                mResources[l] = ri;
+                mResources[key] = ri;
             }
 
             // We also defensively cache normals, but the semanics here are slightly
@@ -349,8 +345,8 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 
             if (norms.HasValue)
             {
-                l = "n-" + mesh.Key;
-                rn = (RenderNormals)mResources[l];
+                key = "n-" + mesh.Key;
+                rn = (RenderNormals)mResources[key];
                 ArraySegment<float> normalsArray = norms.Value;
                 // Cached normals are replaced when the segment differs, so the same mesh with
                 // different normals overwrites the cache entry.
@@ -361,7 +357,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
                     rn = new RenderNormals(normalsArray);
 
                     // Cache it.
-                    mResources[l] = rn;
+                    mResources[key] = rn;
                 }
             }
 
@@ -390,10 +386,10 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
                 string texKey = "tc-" + mesh.Key;
                 // ToArray copies only when the segment covers part of its array.
                 var coordsArray = ToArray(textureCoordinates.Value);
-                var current = rtc = (RenderTextureCoordinates)mResources[texKey];
+                rtc = (RenderTextureCoordinates)mResources[texKey];
 
                 // Cached coordinates are reused by mesh key even if their values differ.
-                if (current == null)
+                if (rtc == null)
                 {
                     rtc = new RenderTextureCoordinates(coordsArray, true);
                     mResources[texKey] = rtc;

@@ -48,7 +48,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 
 		public void EnableDepthTesting()
 		{
-			if (mDepthTestingEnabled.GetValueOrDefault() && mDepthTestingEnabled.HasValue)
+			if (mDepthTestingEnabled == true)
 			{
 				return;
 			}
@@ -60,7 +60,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 
 		public void SetTransparencyMode(bool enabled)
 		{
-			if (mTransparencyEnabled.GetValueOrDefault() == enabled && mTransparencyEnabled.HasValue)
+			if (mTransparencyEnabled == enabled)
 			{
 				return;
 			}

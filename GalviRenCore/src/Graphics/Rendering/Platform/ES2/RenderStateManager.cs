@@ -48,7 +48,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 			bool hasTexture = texture != null && textureCoordinates != null;
 
 			bool transparentAppearance = appearance.UniformColor.HasValue &&
-				!(appearance.UniformColor.Value[3] == 1f);
+				appearance.UniformColor.Value[3] != 1f;
 
 			ShaderBase shader;
 
@@ -64,9 +64,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 			else
 			{ shader = mShaderManager.GetShader("global-color"); }
 
-			RenderState rstate = new RenderState(mActivator, shader, transparentAppearance);
-
-			return rstate;
+			return new RenderState(mActivator, shader, transparentAppearance);
 		}
 
 		public void Reset()
