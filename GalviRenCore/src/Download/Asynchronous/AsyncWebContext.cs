@@ -130,14 +130,14 @@ namespace GalviRen.Core.Download.Asynchronous
 										return;
 									}
 
-									bytesRead = stream.Read(buffer, 0, 1024);
+									bytesRead = stream.Read(buffer, 0, buffer.Length);
 
 									if (bytesRead > 0)
 									{
 										fs.Write(buffer, 0, bytesRead);
 									}
 								}
-								while (bytesRead == 1024);
+								while (bytesRead == buffer.Length);
 							} //End write to file
 						} //Else don't save it, it's been directed not to
 

@@ -119,7 +119,7 @@ namespace GalviRen.Core.Download.Serialization.Binary
             // Format and version are two-byte values, so the header is 12 bytes in all.
             var version = mInternalReader.ReadInt16();
 
-            if (format != 1 || version != 1)
+            if (format != SerializationConstants.PartFormat || version != SerializationConstants.Version)
             {
                 throw new Exception("Invalid file");
             }
@@ -138,11 +138,11 @@ namespace GalviRen.Core.Download.Serialization.Binary
             var data = new IntermediatePartData();
             
             // Read the flags.
-            var flags = mInternalReader.ReadInt32();
+            var flags = (SerializationFlags)mInternalReader.ReadInt32();
             // Bit 0 of the flags marks normals and bit 1 marks texture coordinates; other bits are
             // ignored.
-            var hasNormals = (flags & 1) == 1;
-            var hasTextureCoordinates = (flags & 2) == 2;
+            var hasNormals = (flags & SerializationFlags.HasNormals) == SerializationFlags.HasNormals;
+            var hasTextureCoordinates = (flags & SerializationFlags.HasTextureCoordinates) == SerializationFlags.HasTextureCoordinates;
 
             // Read the appearance information.
             int fallbackAppearanceIndex = mInternalReader.ReadInt32();

@@ -132,7 +132,7 @@ namespace GalviRen.Core.Download.Serialization.Binary
             // Both format and version must be exactly 1.
             var version = mInternalReader.ReadInt16();
 
-            if (format != 1 || version != 1)
+            if (format != SerializationConstants.NormalsFormat || version != SerializationConstants.Version)
             {
                 throw new Exception("Invalid normals file");
             }

@@ -129,7 +129,7 @@ namespace GalviRen.Core.Download.Serialization.Binary
             var format = mInternalReader.ReadInt16();
             var version = mInternalReader.ReadInt16();
 
-            if (format != 1 || version != 1)
+            if (format != SerializationConstants.TextureCoordinatesFormat || version != SerializationConstants.Version)
             {
                 throw new Exception("Invalid file");
             }

@@ -19,7 +19,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
         /// Represents the default fov (a quarter of pi) that is used for the
         /// camera.
         /// </summary>
-        private const float FOV = 0.7853982f;
+        private const float FOV = MathHelper.PiOver4;
 
         /// <summary>
         /// Represents the resource list of cached textures and shaders within

@@ -117,7 +117,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 			{
 				if (other.IsTransparent)
 				{
-					return 0;
+					return EQUAL;
 				}
 				else
 				{
@@ -132,7 +132,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 				}
 				else
 				{
-					return 0;
+					return EQUAL;
 				}
 			}
 		}
@@ -142,11 +142,11 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 			// Put transparent states at the end of the list.
 			if (mIsTransparent && !other.mIsTransparent)
 			{
-				return 1;
+				return GREATER;
 			}
 			else if (!mIsTransparent && other.mIsTransparent)
 			{
-				return -1;
+				return LESSER;
 			}
 			else
 			{
