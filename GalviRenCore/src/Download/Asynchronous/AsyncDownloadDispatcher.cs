@@ -18,9 +18,9 @@ namespace GalviRen.Core.Download.Asynchronous
 		private object mLocker = new object();
 
 
-		public AsyncDownloadDispatcher(Action<Action> dispatcher)
+		public AsyncDownloadDispatcher(Action<Action> invoker)
 		{
-			mInvoker = dispatcher;
+			mInvoker = invoker;
 
 			mDispatchQueue = new Queue<Action>();
 			mDispatchWaiter = new AutoResetEvent(false);

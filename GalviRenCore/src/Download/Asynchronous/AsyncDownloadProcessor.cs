@@ -22,7 +22,7 @@ namespace GalviRen.Core.Download.Asynchronous
 			mIsAvailable = true;
 		}
 
-		#region IDownloader
+		#region IDownloadProcessor
 
 		public void Start()
 		{

@@ -16,7 +16,7 @@ namespace GalviRen.Core.Download.Asynchronous
 	class AsyncWebContext : IDownloadContext
 	{
 		private const string HEADER_ACCEPT_ENCODING = "Accept-Encoding";
-		private const string CONTENT_ACCEPT_ENCODING = "Content-Encoding";
+		private const string HEADER_CONTENT_ENCODING = "Content-Encoding";
 		private const string ENCODING_GZIP = "gzip";
 		private const string ENCODING_XML = "xml";
 
@@ -74,7 +74,7 @@ namespace GalviRen.Core.Download.Asynchronous
 						}
 
 						//Check if the response headers were set to gzip
-						if ((mDownloadClient.ResponseHeaders != null) && (mDownloadClient.ResponseHeaders[CONTENT_ACCEPT_ENCODING] == ENCODING_GZIP))
+						if ((mDownloadClient.ResponseHeaders != null) && (mDownloadClient.ResponseHeaders[HEADER_CONTENT_ENCODING] == ENCODING_GZIP))
 						{
 							//Oh boy, we're gziped
 							byte[] compressedData = stream.ToArray();
@@ -323,7 +323,7 @@ namespace GalviRen.Core.Download.Asynchronous
 		}
 		#endregion
 
-		#region IPlatformDownloader
+		#region IDownloadContext
 
 		public void Reset()
 		{
