@@ -28,10 +28,10 @@ namespace FenriVex {
         public partial class Drawable {
             
             // aapt resource value: 0x7f020000
-            public const int Background2 = 2130837504;
+            public const int Background_Landscape = 2130837504;
             
             // aapt resource value: 0x7f020001
-            public const int Background3 = 2130837505;
+            public const int Background_Portrait = 2130837505;
             
             // aapt resource value: 0x7f020002
             public const int Icon = 2130837506;

@@ -362,9 +362,9 @@ namespace FenriVex
 			// Landscape uses a different background image from portrait. The image is fixed at
 			// load, so an orientation change needs a reload to switch it.
 			if (activity.Resources.Configuration.Orientation == Android.Content.Res.Orientation.Landscape)
-			bitmapResource = Resource.Drawable.Background2;
+			bitmapResource = Resource.Drawable.Background_Landscape;
 			else
-				bitmapResource = Resource.Drawable.Background3;
+				bitmapResource = Resource.Drawable.Background_Portrait;
 
 			BitmapFactory.Options opts = new BitmapFactory.Options();
 			// InScaled = false keeps the bitmap at its resource pixel size with no density scaling

@@ -30,7 +30,7 @@ namespace FenriVex
             base.OnCreate(savedInstanceState);
 
             mWebView = new Android.Webkit.WebView(this.BaseContext);
-            mWebView.SetWebViewClient(new DWWebView());
+            mWebView.SetWebViewClient(new DWWebViewClient());
             SetContentView(mWebView);
 
             LoadFile();
@@ -63,7 +63,7 @@ namespace FenriVex
         }
 
         #region Private Classes
-        private class DWWebView : WebViewClient
+        private class DWWebViewClient : WebViewClient
         {
             public override bool ShouldOverrideUrlLoading(Android.Webkit.WebView view, string url)
             {
