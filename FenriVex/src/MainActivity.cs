@@ -321,7 +321,7 @@ namespace FenriVex
         {
             // Everything needed to continue an unfinished load after the activity is rebuilt; the
             // live downloader objects are carried over with it.
-            LastConfig wl = new LastConfig
+            return new LastConfig
                                 {
                                     Downloader = mDownloader,
                                     Drive3DDownloader = mDrive3DConverter,
@@ -331,7 +331,6 @@ namespace FenriVex
                                     IsSaveEnabled = mIsSaveEnabled,
                                     Setup = FindViewById<ThorView>(Resource.Id.ThorView).Scene
                                 };
-            return wl;
         }
 
         /// <summary>
@@ -432,7 +431,6 @@ namespace FenriVex
             // Do some UI updates.
             RunOnUiThread(() =>
             {
-                LinearLayout panel = FindViewById<LinearLayout>(Resource.Id.downloadPanel);
                 ProgressBar pBar = FindViewById<ProgressBar>(Resource.Id.progressBar1);
                 TextView text = FindViewById<TextView>(Resource.Id.textView1);
 
@@ -510,7 +508,6 @@ namespace FenriVex
             // Update the progress panel
             RunOnUiThread(() =>
             {
-                LinearLayout panel = FindViewById<LinearLayout>(Resource.Id.downloadPanel);
                 ProgressBar pBar = FindViewById<ProgressBar>(Resource.Id.progressBar1);
                 TextView text = FindViewById<TextView>(Resource.Id.textView1);
 
@@ -533,7 +530,6 @@ namespace FenriVex
             // Update the progress bar and textview
             RunOnUiThread(() =>
             {
-                LinearLayout panel = FindViewById<LinearLayout>(Resource.Id.downloadPanel);
                 ProgressBar pBar = FindViewById<ProgressBar>(Resource.Id.progressBar1);
                 TextView text = FindViewById<TextView>(Resource.Id.textView1);
 
@@ -559,7 +555,6 @@ namespace FenriVex
                 // Capture references to the download panel, progress bar, and textview
                 LinearLayout panel = FindViewById<LinearLayout>(Resource.Id.downloadPanel);
                 ProgressBar pBar = FindViewById<ProgressBar>(Resource.Id.progressBar1);
-                TextView text = FindViewById<TextView>(Resource.Id.textView1);
 
                 // Reinitialize the view
                 pBar.Progress = 0;
@@ -622,7 +617,6 @@ namespace FenriVex
                 // Capture references to the download panel, progress bar, and textview
                 LinearLayout panel = FindViewById<LinearLayout>(Resource.Id.downloadPanel);
                 ProgressBar pBar = FindViewById<ProgressBar>(Resource.Id.progressBar1);
-                TextView text = FindViewById<TextView>(Resource.Id.textView1);
 
                 // Make downlaod panel visible, set some initial values
                 pBar.Progress = 0;
@@ -704,10 +698,10 @@ namespace FenriVex
         private void OnSceneDownload(object sender, EventArgs e)
         {
             // Zoom the scene to fit the view
-            ThorView Tview = (ThorView)FindViewById(Resource.Id.ThorView);
+            ThorView view = (ThorView)FindViewById(Resource.Id.ThorView);
             // The scene is fitted once its description has arrived, before its parts finish
             // loading.
-            Tview.ZoomToFit();
+            view.ZoomToFit();
 
             // Do a progress update
             UpdateProgress(sender, e);

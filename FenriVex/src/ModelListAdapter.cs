@@ -50,8 +50,8 @@ namespace FenriVex
             string sceneDir = System.IO.Path.GetDirectoryName(path);
 
             //  delete asset directory:
-            var Root = Directory.GetParent(sceneDir);
-            Root.Delete(true);
+            var root = Directory.GetParent(sceneDir);
+            root.Delete(true);
 
             //  remove from memory:
             mItems.RemoveAt(itemID);

@@ -347,9 +347,7 @@ namespace FenriVex
 			mViewportWidth = this.Width;
 			// The aspect ratio uses integer view sizes cast to float; a zero height here would
 			// give infinity.
-			mViewportRatio = (float)this.Width / (float)this.Height;
-
-			MainActivity mainActivity = (MainActivity) this.Context;
+			mViewportRatio = (float)this.Width / this.Height;
 
 			mEngine = new Engine(this, this);
 
@@ -417,7 +415,7 @@ namespace FenriVex
 				string id = "Models/" + intentData + "/Data/Scene.Scene.js";
 				if (!string.Equals(id, mLaunchedUrl, StringComparison.OrdinalIgnoreCase))
 				{
-					mLaunchedUrl = "Models/" + intentData + "/Data/Scene.Scene.js";
+					mLaunchedUrl = id;
 					LoadScene(mLaunchedUrl);
 				}
 			}
@@ -437,7 +435,7 @@ namespace FenriVex
 
 			mViewportHeight = this.Height;
 			mViewportWidth = this.Width;
-			mViewportRatio = (float)this.Width / (float)this.Height;
+			mViewportRatio = (float)this.Width / this.Height;
 
 			// The GL viewport is kept in step with the view size, and so is the aspect ratio the
 			// engine reads through IViewportManager.
