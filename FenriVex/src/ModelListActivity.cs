@@ -33,13 +33,13 @@ namespace FenriVex
         {
             base.OnResume();
 
-            List<IListViewGroupItem> scriptedItemList = new List<IListViewGroupItem>();
+            List<IListViewGroupItem> sampleItemList = new List<IListViewGroupItem>();
 
-            string[] scriptedModels = Assets.List("Models");
+            string[] sampleModels = Assets.List("Models");
 
             var groups = new List<ListViewGroup>();
 
-            var headerItemList = new List<IListViewGroupItem>();
+            var userItemList = new List<IListViewGroupItem>();
 
             string userContentDirectory = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "DWContent");
             // User content counts only when DWContent exists and has at least one subfolder, with
@@ -47,23 +47,23 @@ namespace FenriVex
             var bHasUserContent = Directory.Exists(userContentDirectory) && Directory.GetDirectories(userContentDirectory).Length > 0;
             if (bHasUserContent)
             {
-                GetUserContent(userContentDirectory, headerItemList);
+                GetUserContent(userContentDirectory, userItemList);
             }
 
             // The "webview:" pseudo-URL routes to the in-app content page and is marked as not
             // deletable.
-            headerItemList.Add(new HorizontalTextViewGroupItem("Get more content...", string.Empty, "webview:") { IsDeletable = false });
+            userItemList.Add(new HorizontalTextViewGroupItem("Get more content...", string.Empty, "webview:") { IsDeletable = false });
 
-            groups.Add(new ListViewGroup("Your Models", headerItemList));
+            groups.Add(new ListViewGroup("Your Models", userItemList));
 
-            foreach (string item in scriptedModels)
+            foreach (string item in sampleModels)
             {
                 // Bundled samples come from assets and are never deletable; their paths are
                 // asset-relative, not file paths.
-                scriptedItemList.Add(new ImageTextViewGroupItem(item, "Models/" + item + "/Img.PNG", "Models/" + item + "/Data/Scene.Scene.js") { IsDeletable = false });
+                sampleItemList.Add(new ImageTextViewGroupItem(item, "Models/" + item + "/Img.PNG", "Models/" + item + "/Data/Scene.Scene.js") { IsDeletable = false });
             }
 
-            groups.Add(new ListViewGroup("Sample models", scriptedItemList));
+            groups.Add(new ListViewGroup("Sample models", sampleItemList));
 
             // The previous list's adapter releases its images.
             if (ListAdapter != null)

@@ -15,8 +15,6 @@ namespace FenriVex
         VERTICAL_TEXT = 3
     }
 
-    #region Modification For Deleting Content
-
     public class ListViewGroup
     {
 
@@ -89,6 +87,4 @@ namespace FenriVex
 
         public ListViewItemID ViewType { get; set; }
     }
-
-    #endregion
 }
