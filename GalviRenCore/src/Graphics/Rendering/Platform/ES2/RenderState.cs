@@ -158,7 +158,7 @@ namespace GalviRen.Core.Graphics.Rendering.Platform.ES2
 		public int CompareTo(RenderState other)
 		{
 			int transparencyComparison = CompareTo_Transparency(other);
-			if (transparencyComparison != 0)
+			if (transparencyComparison != EQUAL)
 			{
 				return transparencyComparison;
 			}
